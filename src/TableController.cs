@@ -91,7 +91,7 @@ public class TableController : MonoBehaviour {
 
         purchaseMan = FindObjectOfType<PurchaseManager>();
         purchaseMan.onRemoveAds += AdsRemoved;
-        purchaseMan.onWildSubbed += AddWild;
+        purchaseMan.onWildSubbed += WildSubbed;
     }
 
     private bool ENABLE_ADS = true;
