@@ -126,7 +126,7 @@ public class GameScene
 		table.levelSlider = Obj("level slider", canvas).AddComponent<Slider>();
 		table.undoButton = Btn(canvas, "undo", table.Undo);
 		table.newDealButton = Btn(canvas, "deal", table.ManualDeal, null, false);
-		table.newDealButtonText = table.newDealButton.GetComponentInChildren<Text>();
+		table.newDealButtonText = texts[texts.Count - 1];
 		table.pointText = Obj("point text", canvas, false);
 		table.pointTextText = table.pointText.AddComponent<Text>();
 		texts.Add(table.pointTextText);
