@@ -23,8 +23,6 @@ namespace UnityEngine
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 
         /// <summary>Approximately equal, as Unity compares vectors.</summary>
         public static bool operator ==(Vector2 a, Vector2 b) { return (Vector3)a == (Vector3)b; }
@@ -49,15 +47,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
             this.z = z;
-        }
-
-        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
-
-        public void Set(float newX, float newY, float newZ)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
         }
 
         /// <summary>Moves from a to b by t, which is clamped to 0..1.</summary>
@@ -91,7 +80,6 @@ namespace UnityEngine
         public static int Abs(int value) { return Math.Abs(value); }
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static int Min(int a, int b) { return Math.Min(a, b); }
-        public static float Min(float a, float b) { return Math.Min(a, b); }
         public static float Clamp01(float value) { return Math.Max(0f, Math.Min(1f, value)); }
     }
 

@@ -21,6 +21,7 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
             var map = new Dictionary<object, object>();
             GameObject copy = CopyTree(source, null, map);
+            copy.active = false;
             foreach (var pair in map.ToArray())
             {
                 if (pair.Key is Transform || !(pair.Key is Component)) continue;
@@ -33,7 +34,7 @@ namespace UnityEngine
                 }
             }
             Engine.roots.Add(copy);
-            Engine.Wake(copy);
+            copy.SetActive(source.active);
             return (T)map[original];
         }
 

@@ -69,6 +69,7 @@ public class PlayTests : GameTest
 		Assert.Equal(new[] { "+500", "+1000", "+5000" }, points.Skip(25));
 		Assert.Equal(1, St.finished);
 		Assert.Equal(3, St.peaks);
+		Assert.Equal(100.0, Social.Progress["ACHIEVEMENT_FIRST_BOARD_ID"]);
 		host.Run("wait 4");
 		Assert.Equal(0, S.stateMan.PeaksClear());
 		Assert.Equal(23, St.StockSize);

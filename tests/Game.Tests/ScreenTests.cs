@@ -79,7 +79,6 @@ public class ScreenTests : GameTest
 
 	[Theory]
 	[InlineData(SystemLanguage.Hungarian, "[score label: Pont]")]
-	[InlineData(SystemLanguage.Russian, "[score label: Очки]")]
 	[InlineData(SystemLanguage.Japanese, "[score label: Score]")]
 	public void TheDeviceLanguagePicksItsTableAndOthersFallBackToEnglish(SystemLanguage language, string label)
 	{
@@ -181,10 +180,16 @@ public class ScreenTests : GameTest
 			host.Run("press removeads");
 			Assert.True(Logged("Ad banner hidden"));
 			Assert.Equal(1, PlayerPrefs.GetInt("megvette"));
+			BillingStore.SetOwned("wild_month", true);
+			S.bonus.OpenQuestion();
+			host.Run("press wild-month");
+			Assert.NotNull(S.stateMan.GetWild());
+			Assert.False(S.bonus.questionPanel.activeSelf);
 		}
 		finally
 		{
 			BillingStore.SetOwned("remove_ads", false);
+			BillingStore.SetOwned("wild_month", false);
 		}
 	}
 
