@@ -85,7 +85,7 @@ public abstract class GameTest : IDisposable
 	{
 		foreach (CardData cd in St.Table.SelectMany(r => r).Where(c => !St.Draw.Contains(c))) cd.value = 0;
 		foreach (CardData cd in St.Stock.Concat(St.Draw)) cd.value = 5;
-		while (St.StockSize > 0) Tap(St.Stock.Peek());
+		for (int i = 0; i < 24 && St.StockSize > 0; i++) Tap(St.Stock.Peek());
 	}
 
 	protected bool Logged(string text)
