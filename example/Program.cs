@@ -2,8 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Starts the game: dotnet run --project example -- [--lang LANGUAGE] [--data DIR], then reads
-/// commands from standard input until quit, the end of input or Application.Quit.
+/// Starts the game: dotnet run --project example -- [--lang LANGUAGE] [--data DIR]
+/// [--screen WIDTHxHEIGHT], then reads commands from standard input until quit, the end of input
+/// or Application.Quit.
 /// </summary>
 public static class Program
 {
@@ -13,6 +14,11 @@ public static class Program
 		{
 			if (args[i] == "--lang") Engine.Language = Enum.Parse<SystemLanguage>(args[i + 1], true);
 			else if (args[i] == "--data") Engine.DataPath = args[i + 1];
+			else if (args[i] == "--screen")
+			{
+				string[] size = args[i + 1].Split('x');
+				Engine.SetScreen(int.Parse(size[0]), int.Parse(size[1]));
+			}
 		}
 		var host = new Host();
 		string line;

@@ -56,11 +56,13 @@ namespace UnityEngine
         public static void ShowLeaderboardUI()
         {
             Debug.Log("Leaderboard shown");
+            foreach (KeyValuePair<string, long> score in Scores) Debug.Log(score.Key + ": " + score.Value);
         }
 
         public static void ShowAchievementsUI()
         {
             Debug.Log("Achievements shown");
+            foreach (KeyValuePair<string, double> achievement in Progress) Debug.Log(achievement.Key + ": " + achievement.Value);
         }
 
         internal static void Reset()
