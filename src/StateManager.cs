@@ -345,7 +345,7 @@ public class StateManager : MonoBehaviour
 				try
 				{
 					BinaryFormatter bf = new BinaryFormatter();
-					FileStream fs = File.Open(saveName, FileMode.Open, FileAccess.Read);
+					using FileStream fs = File.Open(saveName, FileMode.Open, FileAccess.Read);
 
 					state = (State)bf.Deserialize(fs);
 					fs.Close();

@@ -1111,6 +1111,7 @@ public class TableController : MonoBehaviour {
         if (interstitial != null && interstitial.IsLoaded() && Time.time - lastInterShow >= 90.0f)
         {
             interstitial.Show();
+            interstitial.LoadAd(new AdRequest.Builder().Build());
             lastInterShow = Time.time;
             return true;
         }

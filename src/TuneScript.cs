@@ -4,14 +4,13 @@ using TuneSDK;
 public class TuneScript : MonoBehaviour
 {
 	/// <summary>
-	/// Counts a session at startup; OnApplicationPause counts the later ones.
+	/// Sets up the SDK; OnApplicationPause(false), which follows Awake, counts each session.
 	/// </summary>
 	void Awake()
 	{
 		Tune.Init("YOUR_ADVERTISER_ID",
 		          "YOUR_CONVERSION_KEY");
 		Tune.AutomateIapEventMeasurement (true);
-		Tune.MeasureSession ();
 	}
 	//Since TUNE SDK 3.x.x, "MeasureSession()" must be called in "OnApplicationPause(bool pauseStatus)"
 	void OnApplicationPause (bool pauseStatus)

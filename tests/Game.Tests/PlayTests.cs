@@ -74,6 +74,16 @@ public class PlayTests : GameTest
 		Assert.Equal(0, S.stateMan.PeaksClear());
 		Assert.Equal(23, St.StockSize);
 		Assert.False(St.gameOver);
+		// Boards won 90 s apart each show an interstitial: a shown one is loaded again.
+		for (int board = 0; board < 2; board++)
+		{
+			host.Run("wait 90");
+			Engine.Log.Clear();
+			order = St.Table.AsEnumerable().Reverse().SelectMany(r => r).ToList();
+			Chain(order);
+			order.ForEach(Tap);
+			Assert.True(Logged("Ad interstitial shown"));
+		}
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the ad network behind the mobile ads plugin: one client for banners and
-// interstitials that logs what the network would do; an ad counts as loaded once LoadAd was called.
+// interstitials that logs what the network would do; an ad counts as loaded once LoadAd was called,
+// and a shown interstitial is used up until it is loaded again.
 using GoogleMobileAds.Common;
 using UnityEngine;
 
@@ -50,6 +51,7 @@ namespace GoogleMobileAds.Api
 
         public void ShowInterstitial()
         {
+            loaded = false;
             Debug.Log("Ad interstitial shown " + adUnitId);
         }
 
