@@ -19,7 +19,7 @@ public class TableController : MonoBehaviour {
     // Managers
     public StateManager stateMan;
     private GameServicesManager gameServices;
-    private AudioController audi;
+    private AudioController audioController;
 
     // Dialogs
     public DialogController menuControl;
@@ -82,7 +82,7 @@ public class TableController : MonoBehaviour {
     // Use this for initialization
     void Awake()
     {
-        audi = GetComponentInChildren<AudioController>();
+        audioController = GetComponentInChildren<AudioController>();
         gameServices = GetComponent<GameServicesManager>();
 
         Screen.fullScreen = false;
@@ -292,7 +292,7 @@ public class TableController : MonoBehaviour {
             CardData cardData = stateMan.state.TakeFromStock();
             CardController cardController = stateMan.GetController(cardData);
             cardController.Flip();
-            audi.Slide(0f);
+            audioController.Slide(0f);
             stateMan.state.chain = 1;
             MoveToDraw(cardData, true);
             PushStock();
@@ -316,7 +316,7 @@ public class TableController : MonoBehaviour {
         if (cc.sprite.sortingLayerName != "Stock")
         {
             stateMan.state.stats.xp += 2;
-            audi.Put(stateMan.state.chain - 1);
+            audioController.Put(stateMan.state.chain - 1);
             cc.anim.SetTrigger("Roll");
             // The chain bonus grows 10 points per step, so chain 1 scores 100 and chain 3 scores
             // 120. Drawing from the stock resets the chain to 1.
@@ -343,8 +343,8 @@ public class TableController : MonoBehaviour {
         int u = 0;
         foreach (GameObject go in stateMan.DrawObjects)
         {
-            CardData egyik = stateMan.CardDataFromGameObject(go);
-            stateMan.GetController(egyik).collida.enabled = (u++ == stateMan.state.DrawSize);
+            CardData cd = stateMan.CardDataFromGameObject(go);
+            stateMan.GetController(cd).collida.enabled = (u++ == stateMan.state.DrawSize);
         }
 
         cc.MoveTo(drawPos, 0f);
@@ -372,7 +372,7 @@ public class TableController : MonoBehaviour {
 
             stateMan.state.peaks++;
 
-            if (stateMan.PeaksClear() < 3) audi.Peak(stateMan.PeaksClear());
+            if (stateMan.PeaksClear() < 3) audioController.Peak(stateMan.PeaksClear());
         }
 
         // Clearing all three peaks schedules the next deal after 1.5 s. This overrides any peak
@@ -627,7 +627,7 @@ public class TableController : MonoBehaviour {
                 if (cc.sprite.sprite == cardback && ShouldFaceUp(tablei, slot))
                 {
                     cc.Flip();
-                    audi.Slide(0f);
+                    audioController.Slide(0f);
                     turnedOver.Add(cd);
                 }
             }
@@ -645,11 +645,11 @@ public class TableController : MonoBehaviour {
         // checks row 1 slots 2 and 3. Row 1, col 3 gives 3 + 3/2 = 4, so row 2 slots 4 and 5. On
         // row 2 the extra term is zero, so it checks slots col and col+1 of row 3.
         int left = col + ((2 - row) * col / 2);
-        CardData cc = stateMan.CardDataFromGameObject(stateMan.TableObject(row + 1, left));
-        SpriteRenderer ss = stateMan.GetController(cc).sprite;
+        CardData cd = stateMan.CardDataFromGameObject(stateMan.TableObject(row + 1, left));
+        SpriteRenderer ss = stateMan.GetController(cd).sprite;
         if (ss.sortingLayerName != "Draw") return false;
-        cc = stateMan.CardDataFromGameObject(stateMan.TableObject(row + 1, left + 1));
-        ss = stateMan.GetController(cc).sprite;
+        cd = stateMan.CardDataFromGameObject(stateMan.TableObject(row + 1, left + 1));
+        ss = stateMan.GetController(cd).sprite;
         if (ss.sortingLayerName != "Draw") return false;
         return true;
     }
@@ -815,7 +815,7 @@ public class TableController : MonoBehaviour {
         }
         catch (System.NullReferenceException ex) {
         }
-        audi.Deal();
+        audioController.Deal();
         gameOverFade.SetActive(false);
         stateMan.state.gameOver = false;
         stateMan.state.Reset();
@@ -895,7 +895,7 @@ public class TableController : MonoBehaviour {
             float delay = ((i < deckCutRows.Last() + 1) ? i : deckCutRows.Last() + 1) * dealSpeed;
             bool lastrow = cc.sprite.sortingLayerName == "Row3";
             cc.MoveTo(v, delay, lastrow); //Set true for extra animation
-            audi.Slide(delay);
+            audioController.Slide(delay);
             cc.tablePos = v;
         }
         newDealButton.gameObject.SetActive(false);
@@ -937,7 +937,7 @@ public class TableController : MonoBehaviour {
 
     private void GameOverFx()
     {
-        audi.GameOver();
+        audioController.GameOver();
         stateMan.state.gameOver = true;
 
         gameOverFade.SetActive(true);
@@ -973,8 +973,8 @@ public class TableController : MonoBehaviour {
 
         Invoke("DisableBoardWon", 1.5f);
 
-        MaybeInerstitial();
-        audi.BoardWin();
+        MaybeInterstitial();
+        audioController.BoardWin();
         try {
             analyt.LogEvent("game", "board_won");
         }
@@ -992,7 +992,7 @@ public class TableController : MonoBehaviour {
         levelupTextAnimator.enabled = true;
 
         levelupText.transform.SetParent(canvas.transform, false);
-        audi.LevelUp();
+        audioController.LevelUp();
 
         string text = trans.GetString("ingame_bonus_undo");
         // A wild is granted only when none is on the board.
@@ -1102,7 +1102,7 @@ public class TableController : MonoBehaviour {
 
     // ADS
 
-    private bool MaybeInerstitial()
+    private bool MaybeInterstitial()
     {
         if (purchaseMan.HasAdfree()) return false;
         // Interstitials are shown at most once every 90 s. When one is not shown, a rating prompt
