@@ -67,11 +67,11 @@ public class StateManager : MonoBehaviour
 			{
 				if ( cd.wild )
 				{
-					o = (GameObject)GameObject.Instantiate(wildPrefab);
+					o = GameObject.Instantiate(wildPrefab);
 				}
 				else
 				{
-					o = (GameObject)GameObject.Instantiate(cardPrefab);
+					o = GameObject.Instantiate(cardPrefab);
 				}
 				
 				CardController c = o.GetComponent<CardController>();
@@ -611,8 +611,7 @@ public class StateManager : MonoBehaviour
 		int moveCount = PlayerPrefs.GetInt("moves.length", 0);
 		for (int m = 0; m < moveCount; m++)
 		{
-			Move move;
-			move = new Move();
+			Move move = new Move();
 
 			CardData.Suit cardSuit = (CardData.Suit)PlayerPrefs.GetInt("move_" + m + "_cardSuit", 0);
 			int cardValue = PlayerPrefs.GetInt("move_" + m + "_cardValue", 0);

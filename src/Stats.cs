@@ -25,8 +25,7 @@ public class Stats : System.ICloneable
 	public object Clone()
 	{
 		// A shallow copy is enough since every field is a value type.
-		Stats s = (Stats)MemberwiseClone();
-		return s;
+		return MemberwiseClone();
 	}
 
 }

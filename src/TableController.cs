@@ -138,12 +138,12 @@ public class TableController : MonoBehaviour {
         }
 
         //do widescreen
-        float aspect = (float)Screen.width / (float)Screen.height;
+        float aspect = (float)Screen.width / Screen.height;
         // Screens narrower than 1.4 get a larger orthographic size so the board still fits. For
         // example, 9:16 (0.5625) gives 5 + 0.8375*8, which is 11.7.
-        if (aspect < boardCardOffsetHorizontal) {
+        if (aspect < 1.4f) {
             Debug.Log("Screen ratio: " + aspect);
-            Camera.main.orthographicSize = 5.0f + (boardCardOffsetHorizontal - aspect) * 8.0f;
+            Camera.main.orthographicSize = 5.0f + (1.4f - aspect) * 8.0f;
         }
 
         if (ENABLE_ADS && !purchaseMan.HasAdfree() && PlayerPrefs.GetInt("megvette", 0) == 0) {
@@ -288,7 +288,6 @@ public class TableController : MonoBehaviour {
 
         if (stateMan.state.StockSize > 0)
         {
-            GameObject stock = stateMan.FirstInStock;
             CardData cardData = stateMan.state.TakeFromStock();
             CardController cardController = stateMan.GetController(cardData);
             cardController.Flip();
@@ -308,7 +307,6 @@ public class TableController : MonoBehaviour {
 
     public void MoveToDraw(CardData carddata, bool fromStock = false)
     {
-        float timing = Time.realtimeSinceStartup;
         CardController cc = stateMan.GetController(carddata);
         Move move = stateMan.state.newMove(carddata, fromStock);
         bool isPeakClear = false;
@@ -419,7 +417,7 @@ public class TableController : MonoBehaviour {
 
         if (stateMan.state.chain > 5)
         {
-            GameObject chainText = Instantiate(chainTextPrefab) as GameObject;
+            GameObject chainText = Instantiate(chainTextPrefab);
             chainText.transform.SetParent(canvas.transform, false);
             Text t = chainText.GetComponentInChildren<Text>();
             t.text = stateMan.state.chain + "x " + trans.GetString("ingame_chain");
@@ -765,7 +763,7 @@ public class TableController : MonoBehaviour {
                         cc.collida.enabled = true;
                     }
                 }
-                stateMan.TableObject(tablei, slot).gameObject.transform.position = v;
+                stateMan.TableObject(tablei, slot).transform.position = v;
             }
         }
 
@@ -1048,7 +1046,7 @@ public class TableController : MonoBehaviour {
     {
         if (stateMan.GetWild() == null)
         {
-            GameObject nWild = Instantiate(wildPrefab) as GameObject;
+            GameObject nWild = Instantiate(wildPrefab);
             stateMan.AddWild(nWild);
             nWild.GetComponentInChildren<Animator>().SetTrigger("WildEnter");
             wildAddedAt = Time.time;
